@@ -141,7 +141,7 @@ namespace AppServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            return Provider(ProviderName, string.Join(",", Data));
+            return Provider(ProviderName, Data);
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)

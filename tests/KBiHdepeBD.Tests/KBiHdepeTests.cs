@@ -156,7 +156,7 @@ namespace KBiHdepeBD.Tests
             object owner = "o";
             Assert.Equal("ana||dsp|o", client.AS_GetParams("dsp", ref owner));
             Assert.Equal("ana||dsp|", client.AS_DataRequest("dsp", DBNull.Value));
-            Assert.Equal("ana||cargos|a,b", client.AS_DataRequest("cargos", new object[] { "a", "b" }));
+            Assert.Equal("ana||cargos|a|b", client.AS_DataRequest("cargos", new object[] { "a", "b" }));
             Assert.Equal("ana||dsp|row|2|o", client.AS_RowRequest("dsp", "row", 2, ref owner));
             Assert.Equal("ana||dsp,cargos", client.AS_GetProviderNames());
         }
