@@ -31,10 +31,16 @@ namespace KBiHdepeBD.Tests
             host.Abort();
         }
 
-        private KBiHdepe LoggedIn()
+        private KBiHdepe Connected()
         {
             var client = new KBiHdepe();
             client.Set_Appserver("localhost", port);
+            return client;
+        }
+
+        private KBiHdepe LoggedIn()
+        {
+            var client = Connected();
             object data;
             string error;
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out data, out error));
@@ -44,8 +50,7 @@ namespace KBiHdepeBD.Tests
         [Fact]
         public void SetAppserverConnectsToTheServerAtHostAndPort()
         {
-            var client = new KBiHdepe();
-            client.Set_Appserver("localhost", port);
+            var client = Connected();
             Assert.Equal("The session has not logged in", Assert.Throws<COMException>(() => client.BuscarFechaServidor()).Message);
             host.Abort();
             Assert.Throws<SocketException>(() => client.Set_Appserver("localhost", port));
@@ -54,8 +59,7 @@ namespace KBiHdepeBD.Tests
         [Fact]
         public void ProgramLoginAnswersTheServersDataOrItsRejection()
         {
-            var client = new KBiHdepe();
-            client.Set_Appserver("localhost", port);
+            var client = Connected();
             object data;
             string error;
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out data, out error));
@@ -187,8 +191,7 @@ namespace KBiHdepeBD.Tests
         {
             var client = LoggedIn();
             Assert.StartsWith("System.InvalidCastException  ", Assert.Throws<COMException>(() => client.GenerarRMT("x")).Message);
-            var rejected = new KBiHdepe();
-            rejected.Set_Appserver("localhost", port);
+            var rejected = Connected();
             object data;
             string error;
             rejected.ProgramLogin(new object[] { "", "" }, out data, out error);
