@@ -54,10 +54,9 @@ namespace KBiHdepeBD
             // service contract requires a session, so a new channel is not logged in until this
             // replay runs.
             this.Set_Appserver(g_valueA, g_valueB);
-            // A result of 1 from the login is treated as rejection. ProgramLogin returns 0 on
-            // communication and timeout errors, so this throws only when the service itself
-            // answers 1.
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A result of 1 from the login is treated as rejection. ProgramLogin returns 0 with the
+            // error text on communication and timeout errors, so that text fails the replay too.
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || !string.IsNullOrEmpty(g_Txterror))
             {
                 throw new COMException(g_Txterror);
             }
@@ -67,9 +66,14 @@ namespace KBiHdepeBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one. Any session held by the old
-            // channel is not reused.
+            // Replaces the channel and then aborts the previous one, so channels don't pile up.
+            // Any session held by the old channel is not reused.
+            IClientChannel previous = (IClientChannel)this.com;
             this.com = new KactusDiscovery.ServiceWrapper<KBiHdepeBD.ServiceReference.IKBiHdepeWCF>(valueA,valueB).Channel;
+            if (previous != null)
+            {
+                previous.Abort();
+            }
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -591,14 +595,25 @@ namespace KBiHdepeBD
                 // shut down.
                 IClientChannel channel = (IClientChannel)com;
                 // Close on a faulted channel throws, so a faulted channel is aborted instead.
-                // Other states get an orderly Close.
+                // Other states get an orderly Close, and a channel whose Close fails is aborted.
                 if (channel.State == CommunicationState.Faulted)
                 {
                     channel.Abort();
                 }
                 else
                 {
-                    channel.Close();
+                    try
+                    {
+                        channel.Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        channel.Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        channel.Abort();
+                    }
                 }
             }
         }
