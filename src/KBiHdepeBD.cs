@@ -12,7 +12,7 @@ namespace KBiHdepeBD
     [ComVisible(true), Guid("61C52C4E-BA67-4326-B57B-1736DA653B49")]
     public interface IKBiHdepe
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -40,8 +40,8 @@ namespace KBiHdepeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KBiHdepe()
         {
@@ -53,7 +53,7 @@ namespace KBiHdepeBD
             // replays the last login data, so it only works after both were called once. The
             // service contract requires a session, so a new channel is not logged in until this
             // replay runs.
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // A result of 1 from the login is treated as rejection. ProgramLogin returns 0 with the
             // error text on communication and timeout errors, so that text fails the replay too.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || !string.IsNullOrEmpty(g_Txterror))
@@ -62,14 +62,14 @@ namespace KBiHdepeBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Replaces the channel and then aborts the previous one, so channels don't pile up.
             // Any session held by the old channel is not reused.
             IClientChannel previous = (IClientChannel)this.com;
-            this.com = new KactusDiscovery.ServiceWrapper<KBiHdepeBD.ServiceReference.IKBiHdepeWCF>(valueA,valueB).Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<KBiHdepeBD.ServiceReference.IKBiHdepeWCF>(host,port).Channel;
             if (previous != null)
             {
                 previous.Abort();
