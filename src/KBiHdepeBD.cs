@@ -82,18 +82,16 @@ namespace KBiHdepeBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object this_AS_ApplyUpdates;
-
             try
             {
-                this_AS_ApplyUpdates = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object ret = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // COM callers get DBNull in place of a null reference, so an empty result still
                 // arrives as a valid variant.
-                if (this_AS_ApplyUpdates == null)
+                if (ret == null)
                 {
                     return DBNull.Value;
                 }
-                return this_AS_ApplyUpdates;
+                return ret;
             }
             catch (FaultException exception)
             {
@@ -103,22 +101,22 @@ namespace KBiHdepeBD
             {
                 //Auto-Reconnect logic
                 InicializaServer();
-                object this_AS_ApplyUpdates1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (this_AS_ApplyUpdates1 == null)
+                object ret1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (ret1 == null)
                 {
                     return DBNull.Value;
                 }
-                return this_AS_ApplyUpdates1;
+                return ret1;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object this_AS_ApplyUpdates2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (this_AS_ApplyUpdates2 == null)
+                object ret2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (ret2 == null)
                 {
                     return DBNull.Value;
                 }
-                return this_AS_ApplyUpdates2;
+                return ret2;
             }
             catch (Exception exception3)
             {
@@ -152,11 +150,9 @@ namespace KBiHdepeBD
                 pVariables = new object[] { Params };
             }
 
-            object ret;
-
             try
             {
-                ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pVariables, ref OwnerData);
+                object ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pVariables, ref OwnerData);
                 // The caller's Params is always returned as "", whatever the service writes back
                 // into pVariables.
                 Params = "";
@@ -496,8 +492,7 @@ namespace KBiHdepeBD
                 // A cast failure here falls into the generic handler and is reported with its type
                 // name.
                 object[] tmppDataIN = (object[])pDataIN;
-                int ret = com.GenerarRMT(tmppDataIN);
-                return ret;
+                return com.GenerarRMT(tmppDataIN);
             }
             catch (FaultException exception)
             {
